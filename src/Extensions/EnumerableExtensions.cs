@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace garsaLio.Extensions;
@@ -25,7 +26,8 @@ public static class EnumerableExtensions
 
         // Removes the trailing delimiter appended after the last element, e.g. "1,2,3," becomes
         // "1,2,3".
-        sb.Cut(-delimiter.Length);
+        if (sb.Length > 0)
+            sb.Cut(-delimiter.Length);
 
         return sb.ToString();
     }
@@ -39,7 +41,11 @@ public static class EnumerableExtensions
     public static string PrintHexadecimal<T>(this IEnumerable<byte> e, string name) => $"{name}[{e.Count()}] {{{e.ToString(", ", b => $"{b:X2}")}}}";
 
 
-    public static string ToHexadecimalString<T>(this IEnumerable<T> e, bool lowercase = false) where T : unmanaged, IComparable, IComparable<T>, IConvertible, IEquatable<T>, IFormattable => e.ToNumericFormatString(lowercase ? "x" : "X");
+    /// <summary>
+    /// Each element is padded to two digits a byte of its type, so the result reads back with
+    /// FromHexadecimalString.
+    /// </summary>
+    public static string ToHexadecimalString<T>(this IEnumerable<T> e, bool lowercase = false) where T : unmanaged, IComparable, IComparable<T>, IConvertible, IEquatable<T>, IFormattable => e.ToNumericFormatString($"{(lowercase ? "x" : "X")}{Unsafe.SizeOf<T>() * 2}");
 
     public static string ToNumericFormatString<T>(this IEnumerable<T> e, string format) where T : unmanaged, IComparable, IComparable<T>, IConvertible, IEquatable<T>, IFormattable => e.ToNumericFormatString(format, CultureInfo.CurrentCulture);
 
@@ -83,9 +89,9 @@ public static class EnumerableExtensions
     }
 
 
-    public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b) => a.ContentEquals(b, 0);
+    public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b) => a.ContentEquals(b, 0, b.Count());
 
-    public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b, int offset) => a.ContentEquals(b, offset, b.Count());
+    public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b, int offset) => a.ContentEquals(b, offset, a.Count());
 
     public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b, int offset, int length) => a.ContentEquals(0, a.Count(), b, offset, length);
 

@@ -26,6 +26,21 @@ public class ExtensionsTests
     }
 
     [Fact]
+    public void EmptyJoinOffsetCompareAndHexPadding()
+    {
+        Assert.Equal("", new int[0].ToString(","));
+        Assert.Equal("", new List<int>().Print());
+
+        Assert.True(new byte[] { 2, 3 }.ContentEquals(new byte[] { 1, 2, 3 }, 1));
+        Assert.False(new byte[] { 2, 4 }.ContentEquals(new byte[] { 1, 2, 3 }, 1));
+
+        Assert.Equal("0AFF", new byte[] { 0x0A, 0xFF }.ToHexadecimalString());
+        Assert.Equal("0aff", new byte[] { 0x0A, 0xFF }.ToHexadecimalString(true));
+        Assert.Equal("00000001", new[] { 1 }.ToHexadecimalString());
+        Assert.Equal(new byte[] { 0x0A, 0xFF }, "0AFF".FromHexadecimalString());
+    }
+
+    [Fact]
     public void SequenceActions()
     {
         var seen = new List<int>();
