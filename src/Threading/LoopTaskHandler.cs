@@ -88,9 +88,11 @@ namespace garsaLio.Threading
 
 			// Only one registration is kept: binding again overwrites the field and the earlier
 			// registration is never disposed.
+			// The callback does not wait for the loop: the loop disposes this registration on its
+			// way out, and that waits for the callback to finish.
 			tokenRegistration = cancellationToken.Register(() =>
 			{
-				this?.Stop();
+				this?.Stop(false);
 			});
 		}
 
@@ -156,8 +158,9 @@ namespace garsaLio.Threading
 			if (loopTask.IsCompleted) { return; }
 
 			// The default -1 becomes TimeSpan.FromMilliseconds(-1), which WaitAsync treats as
-			// infinite. A timeout throws TimeoutException, unlike WaitForStop.
-			await loopTask.WaitAsync(TimeSpan.FromMilliseconds(timeout), cancellationToken);
+			// infinite. A timeout throws TimeoutException, unlike WaitForStop. As there, the loop's
+			// own outcome (cancelled after a normal stop, or a fault) is swallowed.
+			await loopTask.ContinueWith(t => { }, TaskScheduler.Default).WaitAsync(TimeSpan.FromMilliseconds(timeout), cancellationToken);
 		}
 
 		private void internalStart(bool restart)
@@ -174,9 +177,9 @@ namespace garsaLio.Threading
 
 			loopExit = new CancellationTokenSource();
 
-			// The token given to Task.Run only prevents a start; it does not stop a loop that is
-			// already running.
-			loopTask = Task.Run(internalLoop, loopExit.Token);
+			// No token is given to Task.Run: a stop that comes before the loop has started must
+			// still end in internalStop, so that Running turns false and OnStop fires.
+			loopTask = Task.Run(internalLoop);
 
 			// This continuation runs only on a fault. It reports the fault through internalStop
 			// and then, if allowed, restarts with isAutoRestart set to true.

@@ -7,6 +7,12 @@ namespace garsaLio.Tests;
 
 public class ThreadingTests
 {
+    static ThreadingTests()
+    {
+        // A loop that never ends must not keep the test host from exiting.
+        ConsoleMainThread.ExitTimeout = 5000;
+    }
+
     static void WaitFor(Func<bool> condition)
     {
         var until = DateTime.UtcNow.AddSeconds(10);
@@ -69,5 +75,41 @@ public class ThreadingTests
         WaitFor(() => !loop.Running);
         loop.WaitForStop();
         Assert.Equal(3, ticks);
+    }
+
+    [Fact]
+    public void BindCancellationStopsWithoutDeadlock()
+    {
+        using var cts = new CancellationTokenSource();
+        int stops = 0;
+        Exception? error = new();
+        var loop = LoopTask.Run(async ct => await Task.Delay(10, ct), stopCallback: (_, exception) => { error = exception; Interlocked.Increment(ref stops); });
+        loop.BindCancellation(cts.Token);
+
+        Assert.True(Task.Run(cts.Cancel).Wait(5000), "Cancel did not return");
+        WaitFor(() => !loop.Running);
+        Assert.Equal(1, stops);
+        Assert.Null(error);
+    }
+
+    [Fact]
+    public async Task StopAsyncReturnsOnceStopped()
+    {
+        int stops = 0;
+        var loop = LoopTask.Run(async ct => await Task.Delay(10, ct), stopCallback: (_, _) => Interlocked.Increment(ref stops));
+
+        await loop.StopAsync().WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.False(loop.Running);
+        Assert.Equal(1, stops);
+
+        loop.Start();
+        loop.Stop(false);
+        await loop.WaitForStopAsync().WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.False(loop.Running);
+
+        var slow = LoopTask.Run(() => Thread.Sleep(200));
+        await Assert.ThrowsAsync<TimeoutException>(() => slow.StopAsync(true, 1));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => slow.WaitForStopAsync(new CancellationToken(true)));
+        slow.WaitForStop();
     }
 }
