@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 
 namespace garsaLio.Utils;
@@ -14,11 +15,14 @@ public static class ConsoleMainThread
     private static ExitSource exitSource = ExitSource.Unknown;
     private static List<CancellationTokenSource> cancellationTokens = [];
     private static List<Task> programTasks = [];
+    private static PosixSignalRegistration sigTermRegistration;
 
     static ConsoleMainThread()
     {
         AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
         AppDomain.CurrentDomain.ProcessExit += CurrentDomain_ProcessExit;
+        // Since .NET 10 the runtime no longer turns SIGTERM into ProcessExit by itself.
+        sigTermRegistration = PosixSignalRegistration.Create(PosixSignal.SIGTERM, (c) => Environment.Exit(ExitCode));
 
         // The Ctrl+C handler is only attached when input comes from a console.
         if (!Console.IsInputRedirected)

@@ -8,7 +8,7 @@ namespace garsaLio.Tests;
 /// </summary>
 public class ConsoleMainThreadTests
 {
-    static async Task<(string Output, int ExitCode)> RunExample(string[] args)
+    static async Task<(string Output, int ExitCode)> RunExample(string[] args, Func<Process, Task>? whileRunning = null)
     {
         var config = Path.Combine(Path.GetTempPath(), $"garsaLio-example-{Guid.NewGuid():N}.json");
         var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardInput = true };
@@ -20,7 +20,9 @@ public class ConsoleMainThreadTests
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
         try
         {
-            var output = await example.StandardOutput.ReadToEndAsync(timeout.Token);
+            var output = whileRunning is null ? "" : await ReadUntilTick(example, timeout.Token);
+            if (whileRunning is not null) await whileRunning(example);
+            output += await example.StandardOutput.ReadToEndAsync(timeout.Token);
             await example.WaitForExitAsync(timeout.Token);
             return (output, example.ExitCode);
         }
@@ -31,6 +33,14 @@ public class ConsoleMainThreadTests
         }
     }
 
+    static async Task<string> ReadUntilTick(Process example, CancellationToken token)
+    {
+        string output = "", line;
+        do output += (line = await example.StandardOutput.ReadLineAsync(token) ?? throw new EndOfStreamException(output)) + "\n";
+        while (!line.StartsWith("Tick "));
+        return output;
+    }
+
     [Fact]
     public async Task ExampleClosesAfterTicks()
     {
@@ -38,6 +48,18 @@ public class ConsoleMainThreadTests
 
         Assert.Equal(2, output.Split('\n').Count(line => line.StartsWith("Tick ")));
         Assert.Contains("Exit: Close", output);
+        Assert.Equal(0, exitCode);
+    }
+
+    [Fact]
+    public async Task ExampleStopsSafelyOnSigterm()
+    {
+        var (output, exitCode) = await RunExample([], async example =>
+            await Process.Start("kill", ["-TERM", example.Id.ToString()]).WaitForExitAsync());
+
+        Assert.Contains("Received 'SIGTERM'. Trying to stop safely...", output);
+        Assert.Contains("Exit: SIGTERM", output);
+        Assert.Contains("Loop stopped.", output);
         Assert.Equal(0, exitCode);
     }
 }
