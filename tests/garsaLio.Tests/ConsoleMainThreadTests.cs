@@ -48,6 +48,7 @@ public class ConsoleMainThreadTests
 
         Assert.Equal(2, output.Split('\n').Count(line => line.StartsWith("Tick ")));
         Assert.Contains("Exit: Close", output);
+        Assert.Contains("Loop stopped.", output);
         Assert.Equal(0, exitCode);
     }
 
