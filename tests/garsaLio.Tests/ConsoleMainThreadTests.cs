@@ -20,8 +20,12 @@ public class ConsoleMainThreadTests
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
         try
         {
-            var output = whileRunning is null ? "" : await ReadUntilTick(example, timeout.Token);
-            if (whileRunning is not null) await whileRunning(example);
+            var output = "";
+            if (whileRunning is not null)
+            {
+                output = await ReadUntilTick(example, timeout.Token);
+                await whileRunning(example);
+            }
             output += await example.StandardOutput.ReadToEndAsync(timeout.Token);
             await example.WaitForExitAsync(timeout.Token);
             return (output, example.ExitCode);
