@@ -91,7 +91,7 @@ public static class EnumerableExtensions
 
     public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b) => a.ContentEquals(b, 0, b.Count());
 
-    public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b, int offset) => a.ContentEquals(b, offset, a.Count());
+    public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b, int offset) => a.ContentEquals(b, offset, Math.Min(a.Count(), b.Count() - offset));
 
     public static bool ContentEquals<T>(this IEnumerable<T> a, IEnumerable<T> b, int offset, int length) => a.ContentEquals(0, a.Count(), b, offset, length);
 

@@ -88,13 +88,13 @@ public static class MemoryExtensions
     {
         using MemoryStream ms = new(buffer.ToArray(), false);
 
-        await readerTask?.Invoke(ms)!;
+        await (readerTask?.Invoke(ms) ?? Task.CompletedTask);
     }
 
     public static async Task StreamAsync(this IEnumerable<byte> buffer, Func<MemoryStream, Task>? readerTask)
     {
         using MemoryStream ms = new(buffer.ToArray(), false);
 
-        await readerTask?.Invoke(ms)!;
+        await (readerTask?.Invoke(ms) ?? Task.CompletedTask);
     }
 }

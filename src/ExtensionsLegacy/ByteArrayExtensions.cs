@@ -10,7 +10,7 @@ namespace garsaLio.ExtensionsLegacy
     public static class ByteArrayExtensions
     {
         public static bool ContentEquals(this IEnumerable<byte> a, IEnumerable<byte> b) => ContentEquals(a, b, 0, a.Count(), 0, b.Count());
-        public static bool ContentEquals(this IEnumerable<byte> a, IEnumerable<byte> b, int offset) => ContentEquals(a, b, offset, a.Count());
+        public static bool ContentEquals(this IEnumerable<byte> a, IEnumerable<byte> b, int offset) => ContentEquals(a, b, offset, Math.Min(a.Count(), b.Count() - offset));
         public static bool ContentEquals(this IEnumerable<byte> a, IEnumerable<byte> b, int offset, int lenght) => ContentEquals(a, b, 0, a.Count(), offset, lenght);
         /// <summary>
         /// Lengths must match before any byte is compared; ElementAt walks from the start on

@@ -133,7 +133,7 @@ public static class StreamExtensions
         var ms = new MemoryStream();
         var temp = new byte[bufferSize];
         int len = 0;
-        while (s.Position < s.Length && (len = s.Read(temp)) > 0)
+        while ((len = s.Read(temp)) > 0)
             ms.Write(temp, 0, len);
         return ms.ToArray();
     }
@@ -183,7 +183,8 @@ public static class StreamExtensions
     {
         var buffer = new MemoryStream();
         byte nByte = 0;
-        while (s.Position < s.Length && !p(nByte = await s.SafeReadAsync()))
+        var one = new byte[1];
+        while (await s.ReadAsync(one) == 1 && !p(nByte = one[0]))
             await buffer.WriteByteAsync(nByte);
 
         return new(buffer.ToArray(), nByte);

@@ -86,8 +86,8 @@ namespace garsaLio.Threading
 				throw new OperationCanceledException(cancellationToken);
 			}
 
-			// Only one registration is kept: binding again overwrites the field and the earlier
-			// registration is never disposed.
+			// Only one registration is kept: binding again disposes the earlier registration.
+			tokenRegistration?.Dispose();
 			// The callback does not wait for the loop: the loop disposes this registration on its
 			// way out, and that waits for the callback to finish.
 			tokenRegistration = cancellationToken.Register(() =>

@@ -94,15 +94,18 @@ public static class ConsoleMainThread
     {
         if (tokenSource.IsCancellationRequested) return;
         if (!tokenSource.Token.CanBeCanceled) return;
-        if (cancellationTokens.Contains(tokenSource)) return;
+        lock (cancellationTokens)
+        {
+            if (cancellationTokens.Contains(tokenSource)) return;
 
-        cancellationTokens.Add(tokenSource);
+            cancellationTokens.Add(tokenSource);
+        }
         tokenSource.Token.Register(() =>
         {
             // Once shutdown has started the list is left alone, because exitProcess is then
             // cancelling through a copy of it.
             if (programExit.IsCancellationRequested) return;
-            cancellationTokens.Remove(tokenSource);
+            lock (cancellationTokens) cancellationTokens.Remove(tokenSource);
         });
     }
 
@@ -113,12 +116,15 @@ public static class ConsoleMainThread
             || task.Status == TaskStatus.Canceled
             || task.Status == TaskStatus.Faulted) return;
 
-        if (programTasks.Contains(task)) return;
+        lock (programTasks)
+        {
+            if (programTasks.Contains(task)) return;
 
-        programTasks.Add(task);
+            programTasks.Add(task);
+        }
         // The continuation is tied to ExitToken, so after shutdown starts finished tasks stay in
         // the list.
-        task.ContinueWith((t) => programTasks.Remove(task), programExit.Token);
+        task.ContinueWith((t) => { lock (programTasks) programTasks.Remove(task); }, programExit.Token);
     }
 
     public static void RegisterToMainThread(this CancellationTokenSource tokenSource) => Register(tokenSource);
@@ -184,7 +190,9 @@ public static class ConsoleMainThread
 
         programExit.Cancel();
 
-        cancellationTokens.ToList().ForEach((t) => t.Cancel());
+        List<CancellationTokenSource> tokens;
+        lock (cancellationTokens) tokens = cancellationTokens.ToList();
+        tokens.ForEach((t) => t.Cancel());
 
         // This handle is already set by the Cancel above, so the wait returns at once.
         programExit.Token.WaitHandle.WaitOne();
@@ -193,7 +201,9 @@ public static class ConsoleMainThread
 
         // Each task gets ExitTimeout milliseconds; the default -1 waits without limit, and faults
         // are ignored.
-        foreach (var task in programTasks.ToArray())
+        Task[] tasks;
+        lock (programTasks) tasks = programTasks.ToArray();
+        foreach (var task in tasks)
             try { task.Wait(ExitTimeout); } catch { }
     }
 

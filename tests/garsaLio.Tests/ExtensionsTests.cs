@@ -33,6 +33,7 @@ public class ExtensionsTests
 
         Assert.True(new byte[] { 2, 3 }.ContentEquals(new byte[] { 1, 2, 3 }, 1));
         Assert.False(new byte[] { 2, 4 }.ContentEquals(new byte[] { 1, 2, 3 }, 1));
+        Assert.False(new byte[] { 2, 3, 4 }.ContentEquals(new byte[] { 1, 2, 3 }, 1));
 
         Assert.Equal("0AFF", new byte[] { 0x0A, 0xFF }.ToHexadecimalString());
         Assert.Equal("0aff", new byte[] { 0x0A, 0xFF }.ToHexadecimalString(true));

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO.Pipes;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -19,6 +20,7 @@ public class LegacyTests
 
         Assert.True(data.ContentEquals(new byte[] { 0x0A, 0xFF, 0x10 }));
         Assert.True(new byte[] { 0xFF, 0x10 }.ContentEquals(data, 1));
+        Assert.False(new byte[] { 0xFF, 0x10, 0 }.ContentEquals(data, 1));
         Assert.False(data.ContentEquals(new byte[] { 0x0A, 0xFF }));
         Assert.Equal("bytes[3] {0A, FF, 10}", data.ToContentString("bytes"));
         Assert.Equal(8, ByteArrayExtensions.CreateRandom(8).Length);
@@ -94,6 +96,12 @@ public class LegacyTests
 
         s.Position = 10;
         Assert.Equal("fgh", Encoding.ASCII.GetString(s.ReadToEnd(2)));
+
+        using var pipe = new AnonymousPipeServerStream(PipeDirection.Out);
+        using var pipeEnd = new AnonymousPipeClientStream(PipeDirection.In, pipe.ClientSafePipeHandle);
+        pipe.Write(buffer);
+        pipe.Dispose();
+        Assert.Equal("a,b;", Encoding.ASCII.GetString(pipeEnd.ReadToEnd(2)));
     }
 
     [Fact]
@@ -137,6 +145,12 @@ public class LegacyTests
         Assert.Equal(["l", "m"], [await s.ReadTerminatedStringAsync((byte)'|'), await s.ReadNullTerminatedStringAsync()]);
         Assert.Equal(["n", "o"], [s.SafeReadTerminatedString((byte)'|'), s.SafeReadNullTerminatedString()]);
         Assert.Equal("rest", s.ReadStringToEnd());
+
+        using var pipe = new AnonymousPipeServerStream(PipeDirection.Out);
+        using var pipeEnd = new AnonymousPipeClientStream(PipeDirection.In, pipe.ClientSafePipeHandle);
+        await pipe.WriteTerminatedStringAsync("p", (byte)'|');
+        pipe.Dispose();
+        Assert.Equal("p", await pipeEnd.ReadTerminatedStringAsync((byte)'|'));
     }
 
     [Fact]
