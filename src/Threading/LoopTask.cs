@@ -32,11 +32,11 @@ namespace garsaLio.Threading
 
 				return Task.CompletedTask;
 			}),
-			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool st) =>
+			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool isAutoRestart) =>
 			{
 				// The bool passed on is true only when the start is an automatic restart after a
 				// fault.
-				loopStartAction?.Invoke(st);
+				loopStartAction?.Invoke(isAutoRestart);
 
 				return Task.CompletedTask;
 			}),
@@ -53,9 +53,9 @@ namespace garsaLio.Threading
 
 				return Task.CompletedTask;
 			}),
-			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool st) =>
+			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool isAutoRestart) =>
 			{
-				loopStartAction?.Invoke(ct, st);
+				loopStartAction?.Invoke(ct, isAutoRestart);
 
 				return Task.CompletedTask;
 			}),
@@ -72,9 +72,9 @@ namespace garsaLio.Threading
 
 				return Task.CompletedTask;
 			}),
-			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool st) =>
+			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool isAutoRestart) =>
 			{
-				loopStartAction?.Invoke(lt, ct, st);
+				loopStartAction?.Invoke(lt, ct, isAutoRestart);
 
 				return Task.CompletedTask;
 			}),
@@ -93,11 +93,11 @@ namespace garsaLio.Threading
 			{
 				return loopAction();
 			}),
-			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool st) =>
+			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool isAutoRestart) =>
 			{
 				// A missing start action becomes a completed task, so awaiting it later never
 				// meets a null.
-				return loopStartAction?.Invoke(st) ?? Task.CompletedTask;
+				return loopStartAction?.Invoke(isAutoRestart) ?? Task.CompletedTask;
 			}),
 			stopCallback,
 			autoRestart,
@@ -110,9 +110,9 @@ namespace garsaLio.Threading
 			{
 				return loopAction(ct);
 			}),
-			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool st) =>
+			new Func<LoopTask, CancellationToken, bool, Task>((LoopTask lt, CancellationToken ct, bool isAutoRestart) =>
 			{
-				return loopStartAction?.Invoke(ct, st) ?? Task.CompletedTask;
+				return loopStartAction?.Invoke(ct, isAutoRestart) ?? Task.CompletedTask;
 			}),
 			stopCallback,
 			autoRestart,

@@ -2,8 +2,6 @@ using garsaLio.Utils;
 using System;
 using System.Diagnostics;
 using System.Threading;
-using Task = System.Threading.Tasks.Task;
-using TimeSpan = System.TimeSpan;
 
 namespace garsaLio.Threading
 {
@@ -45,7 +43,7 @@ namespace garsaLio.Threading
 			internalStart(false);
 		}
 
-		public void Stop(bool wait = true, int timeout = -1)
+		public void Stop(bool wait = true, int timeout = Timeout.Infinite)
 		{
 			if (Running == false)
 			{
@@ -70,7 +68,7 @@ namespace garsaLio.Threading
 			}
 		}
 
-		/// <summary>Binds th internal Loop Task to a cancellation token <br/> If the passed token requested cancellation <see cref="OperationCanceledException"/> will be thrown.</summary>
+		/// <summary>Binds the internal Loop Task to a cancellation token <br/> If the passed token requested cancellation <see cref="OperationCanceledException"/> will be thrown.</summary>
 		/// <param name="cancellationToken">The cancellation token.</param>
 		/// <exception cref="OperationCanceledException"></exception>
 		public void BindCancellation(CancellationToken cancellationToken)
@@ -92,16 +90,16 @@ namespace garsaLio.Threading
 			// way out, and that waits for the callback to finish.
 			tokenRegistration = cancellationToken.Register(() =>
 			{
-				this?.Stop(false);
+				Stop(false);
 			});
 		}
 
-		public Task StopAsync(bool wait = true, int timeout = -1)
+		public Task StopAsync(bool wait = true, int timeout = Timeout.Infinite)
 		{
 			return StopAsync(CancellationToken.None, wait, timeout);
 		}
 
-		public async Task StopAsync(CancellationToken cancellationToken, bool wait = true, int timeout = -1)
+		public async Task StopAsync(CancellationToken cancellationToken, bool wait = true, int timeout = Timeout.Infinite)
 		{
 			if (Running == false)
 			{
@@ -124,7 +122,7 @@ namespace garsaLio.Threading
 			}
 		}
 
-		public void WaitForStop(int timeout = -1)
+		public void WaitForStop(int timeout = Timeout.Infinite)
 		{
 			if (loopTask is null)
 			{
@@ -143,12 +141,12 @@ namespace garsaLio.Threading
 			{ }
 		}
 
-		public Task WaitForStopAsync(int timeout = -1)
+		public Task WaitForStopAsync(int timeout = Timeout.Infinite)
 		{
 			return WaitForStopAsync(CancellationToken.None, timeout);
 		}
 
-		public async Task WaitForStopAsync(CancellationToken cancellationToken, int timeout = -1)
+		public async Task WaitForStopAsync(CancellationToken cancellationToken, int timeout = Timeout.Infinite)
 		{
 			if (loopTask is null)
 			{
@@ -157,7 +155,7 @@ namespace garsaLio.Threading
 
 			if (loopTask.IsCompleted) { return; }
 
-			// The default -1 becomes TimeSpan.FromMilliseconds(-1), which WaitAsync treats as
+			// Timeout.Infinite becomes TimeSpan.FromMilliseconds(-1), which WaitAsync treats as
 			// infinite. A timeout throws TimeoutException, unlike WaitForStop. As there, the loop's
 			// own outcome (cancelled after a normal stop, or a fault) is swallowed.
 			await loopTask.ContinueWith(t => { }, TaskScheduler.Default).WaitAsync(TimeSpan.FromMilliseconds(timeout), cancellationToken);
@@ -203,7 +201,7 @@ namespace garsaLio.Threading
 				{
 					internalStart(true);
 				}
-			}, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+			}, TaskContinuationOptions.OnlyOnFaulted);
 
 			ConsoleMainThread.Register(loopExit);
 			ConsoleMainThread.Register(loopTask);
