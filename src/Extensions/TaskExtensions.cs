@@ -25,7 +25,7 @@ namespace garsaLio.Extensions
         /// A timeout returns default(T) instead of throwing, so 0 or null can mean either a real
         /// result or a timeout; cancellation and task faults still throw.
         /// </summary>
-        public static T WaitResult<T>(this Task<T> task, int millisecondsTimeout = -1, CancellationToken cancellationToken = default(CancellationToken))
+        public static T WaitResult<T>(this Task<T> task, int millisecondsTimeout = Timeout.Infinite, CancellationToken cancellationToken = default(CancellationToken))
         {
             if (task.Wait(millisecondsTimeout, cancellationToken))
             {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using garsaLio.ExtensionsLegacy;
 
 namespace garsaLio.ExtensionsLegacy
 {

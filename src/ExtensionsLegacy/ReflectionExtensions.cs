@@ -49,11 +49,11 @@ namespace garsaLio.ExtensionsLegacy
         /// <summary>
         /// Gibt <see langword="true"/> zurück wenn diese Methode mit <c>async</c> deklariert wurde.
         /// </summary>
-        public static bool IsAsync(this Action action) => IsAsync((MemberInfo)action.Method);
+        public static bool IsAsync(this Action action) => IsAsync(action.Method);
         /// <summary>
         /// Gibt <see langword="true"/> zurück wenn diese Methode mit <c>async</c> deklariert wurde.
         /// </summary>
-        public static bool IsAsync(this Delegate @delegate) => IsAsync((MemberInfo)@delegate.Method);
+        public static bool IsAsync(this Delegate @delegate) => IsAsync(@delegate.Method);
 
         /// <summary>
         /// Erstellt eine neue Instanz des Types mithilfe dieses Assemblys.

@@ -120,12 +120,12 @@ public static class StreamExtensions
 
     public static byte SkipUntil(this Stream s, Predicate<byte> p)
     {
-        byte steadAt;
+        byte nByte;
         do
         {
-            steadAt = s.SafeRead();
-        } while (!p(steadAt));
-        return steadAt;
+            nByte = s.SafeRead();
+        } while (!p(nByte));
+        return nByte;
     }
 
     public static byte[] ReadToEnd(this Stream s, int bufferSize = 4096)
@@ -195,12 +195,12 @@ public static class StreamExtensions
 
     public static async Task<byte> SkipUntilAsync(this Stream s, Predicate<byte> p)
     {
-        byte steadAt;
+        byte nByte;
         do
         {
-            steadAt = await s.SafeReadAsync();
-        } while (!p(steadAt));
-        return steadAt;
+            nByte = await s.SafeReadAsync();
+        } while (!p(nByte));
+        return nByte;
     }
 
     /// <summary>
@@ -891,8 +891,7 @@ public static class StreamExtensions
     }
     public static void WriteStructure(this Stream s, object structure, Type type)
     {
-        int length = 0;
-        length = Marshal.SizeOf(type);
+        int length = Marshal.SizeOf(type);
 
         var buffer = new byte[length];
         var pointer = IntPtr.Zero;

@@ -38,7 +38,7 @@ public static class ConsoleMainThread
 
     public static bool AutoPrint { get; set; } = false;
 
-    private static int exitTimeout = -1;
+    private static int exitTimeout = Timeout.Infinite;
 
     public static int ExitCode
     {
@@ -199,7 +199,7 @@ public static class ConsoleMainThread
 
         if (!programTasks.Any()) return;
 
-        // Each task gets ExitTimeout milliseconds; the default -1 waits without limit, and faults
+        // Each task gets ExitTimeout milliseconds; the default Timeout.Infinite waits without limit, and faults
         // are ignored.
         Task[] tasks;
         lock (programTasks) tasks = programTasks.ToArray();
