@@ -424,7 +424,7 @@ public static class StreamExtensions
     {
         if (value is null) return;
         byte[] buffer = encoding.GetBytes(value);
-        int length = buffer.Length <= 0xff ? buffer.Length : 0xff;
+        int length = buffer.Length <= byte.MaxValue ? buffer.Length : byte.MaxValue;
         s.WriteByte((byte)length);
         s.Write(buffer, length);
     }
@@ -457,7 +457,7 @@ public static class StreamExtensions
     {
         if (value is null) return;
         byte[] buffer = encoding.GetBytes(value);
-        int length = buffer.Length <= 0xffff ? buffer.Length : 0xffff;
+        int length = buffer.Length <= ushort.MaxValue ? buffer.Length : ushort.MaxValue;
         s.WriteUInt16((ushort)length);
         s.Write(buffer, length);
     }
@@ -490,7 +490,7 @@ public static class StreamExtensions
     {
         if (value is null) return;
         byte[] buffer = encoding.GetBytes(value);
-        long length = buffer.Length <= 0xffffffff ? buffer.Length : 0xffffffff;
+        long length = buffer.Length <= uint.MaxValue ? buffer.Length : uint.MaxValue;
         s.WriteUInt32((uint)length);
         s.Write(buffer, (int)length);
     }
@@ -601,7 +601,7 @@ public static class StreamExtensions
     {
         if (value is null) return;
         byte[] buffer = encoding.GetBytes(value);
-        int length = buffer.Length <= 0xff ? buffer.Length : 0xff;
+        int length = buffer.Length <= byte.MaxValue ? buffer.Length : byte.MaxValue;
         await s.WriteByteAsync((byte)length);
         await s.WriteAsync(buffer.AsMemory(0, length));
     }
@@ -623,7 +623,7 @@ public static class StreamExtensions
     {
         if (value is null) return;
         byte[] buffer = encoding.GetBytes(value);
-        int length = buffer.Length <= 0xffff ? buffer.Length : 0xffff;
+        int length = buffer.Length <= ushort.MaxValue ? buffer.Length : ushort.MaxValue;
         await s.WriteUInt16Async((ushort)length);
         await s.WriteAsync(buffer.AsMemory(0, length));
     }
@@ -645,7 +645,7 @@ public static class StreamExtensions
     {
         if (value is null) return;
         byte[] buffer = encoding.GetBytes(value);
-        long length = buffer.Length <= 0xffffffff ? buffer.Length : 0xffffffff;
+        long length = buffer.Length <= uint.MaxValue ? buffer.Length : uint.MaxValue;
         await s.WriteUInt32Async((uint)length);
         await s.WriteAsync(buffer.AsMemory(0, (int)length));
     }
