@@ -199,8 +199,8 @@ public static class ConsoleMainThread
 
         if (!programTasks.Any()) return;
 
-        // Each task gets ExitTimeout milliseconds; the default Timeout.Infinite waits without limit, and faults
-        // are ignored.
+        // Each task gets ExitTimeout milliseconds; the default Timeout.Infinite waits without
+        // limit, and faults are ignored.
         Task[] tasks;
         lock (programTasks) tasks = programTasks.ToArray();
         foreach (var task in tasks)
